@@ -79,6 +79,13 @@ public class CarParkGameRule : MonoBehaviour
         Invoke("ResetInterlude", time);
     }
 
+    //播放游戏音乐
+    private void PlayMusic()
+    {
+        MasterAudio.StartPlaylist("GameMusic");
+        musicText.text = "GameMusic";
+    }
+
     //结束过场动画
     private void ResetInterlude()
     {
@@ -179,12 +186,13 @@ public class CarParkGameRule : MonoBehaviour
             time = 1;
         }
 
+        level = Main.Sington().GetUserData().nowlevel;
+
         //生成用户车辆
         GameObject pStartPoint = GameObject.Find("CarStartPoint");
-        // The bus stays inactive after spawning; it is not shown anywhere in this method.
         GameObject uCar = (GameObject)Instantiate(Resources.Load("Bus/" + Main.Sington().GetUserData().nowcar));
         userCar = uCar.GetComponent<RCCCarControllerV2>();
-        userCar.gameObject.SetActive(false);
+        userCar.gameObject.SetActive(true);
         overrideYiliCamera = uCar.GetComponent<BusObjects>();
 
         followCamera.target = uCar.transform;
@@ -415,8 +423,9 @@ public class CarParkGameRule : MonoBehaviour
             starAdd = (gp - Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel).nowStars) * Main.Sington().GetNowLevelData(this.level).money;
             Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel ).nowStars = gp;
         }
-        // The next level's data must exist here, or this dereference fails on the last level.
-        Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1).isunlcok = true;
+        // The last level has no next level to unlock.
+        if (Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1) != null)
+            Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1).isunlcok = true;
 
         uiCtrl.SetWinInfo(starAdd, (int)(time * Main.Sington().GetNowLevelData(this.level).exmoney),
         "x" + starInfo + "    x" + Main.Sington().GetNowLevelData(this.level).money,
@@ -573,6 +582,7 @@ public class CarParkGameRule : MonoBehaviour
     /// </summary>
     public void OnNextLevel()
     {
+        TimeManager.scale = 1;
         if (Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1) == null)
         {
             Loading.LoadScene("Cover", "Loading");

@@ -1,0 +1,5 @@
+public enum GameState
+{
+    普通,
+    暂停
+}
