@@ -246,9 +246,10 @@ public class GameTests
         Assert.Equal("1 (6.00, 0.00, 10.00)", people.GetComponent<DancePeople>().nowPoint + " " + people.position);
         Run("call DancePeople walkToTarget false", "call DancePeople isWait true", "wait 0.1");
         Assert.Equal(0.6, people.forward.x / people.forward.z, 3);
-        var output = new StringWriter();
+        var (console, output) = (Console.Out, new StringWriter());
         Console.SetOut(output);
         Run("call DancePeople PlayTaxiAudio");
+        Console.SetOut(console);
         Assert.Matches("DancePeople plays TaxiAudio_girl[12]", output.ToString());
     }
 
