@@ -67,6 +67,7 @@ public class Cover : MonoBehaviour
 
     public void OnCloseSetting()
     {
+        isSettingOpen = false;
         UITween.HideTween("Setting");
     }
     public void OnHelp()
