@@ -283,7 +283,7 @@ public class CarParkGameRule : MonoBehaviour
         SDKManager.Instance().ShowInterstitialAds(SDKManager.InterstitialAdsType.InterstitialHouseAd);
 
         GameOverTrigger();
-        TimeManager.scale = 0;
+        Time.timeScale = 0;
         uiCtrl.OpenFail();
     }
 
@@ -304,7 +304,7 @@ public class CarParkGameRule : MonoBehaviour
         userCar.canControl = false;
         if (!isFail)
             Invoke("ShowOutSideOver", 1.5f);
-        TimeManager.scale = 0.5f;
+        Time.timeScale = 0.5f;
         userCar.GetComponent<Rigidbody>().centerOfMass = new Vector3(0, 5, 0);
         isFail = true;
     }
@@ -327,7 +327,7 @@ public class CarParkGameRule : MonoBehaviour
 
     private void ShowOutSideOver()
     {
-        TimeManager.scale = 0.5f;
+        Time.timeScale = 0.5f;
         uiCtrl.ShowInfo("Your vehicle crashed!");
 
         DOVirtual.DelayedCall(2, ShowFail);
@@ -357,7 +357,7 @@ public class CarParkGameRule : MonoBehaviour
 
     private void MissionComplete(NotificationCenter.Notification note)//关卡完成
     {
-        TimeManager.scale = 0.5f;
+        Time.timeScale = 0.5f;
         MasterAudio.StopAllPlaylists();
         DOVirtual.DelayedCall(2, ShowWinUI);
 
@@ -386,7 +386,7 @@ public class CarParkGameRule : MonoBehaviour
         SDKManager.Instance().ShowInterstitialAds(SDKManager.InterstitialAdsType.InterstitialHouseAd);
 
         MasterAudio.PlaySound("LevelComplete", 1);
-        TimeManager.scale = 0;
+        Time.timeScale = 0;
         uiCtrl.OpenWin();
         UITween.SetTweenHide("winOver");
         UITween.SetTweenHide("winOverButton");
@@ -539,14 +539,14 @@ public class CarParkGameRule : MonoBehaviour
         //播放插屏广告
         SDKManager.Instance().ShowInterstitialAds(SDKManager.InterstitialAdsType.InterstitialHouseAd);
 
-        TimeManager.scale = 0;
+        Time.timeScale = 0;
         uiCtrl.OpenPause();
         gameState = GameState.暂停;
     }
 
     public void HidePause()
     {
-        TimeManager.scale = 1;
+        Time.timeScale = 1;
         uiCtrl.ClosePause();
         // The normal state returns 0.1 s later, so the input that closed the pause is not treated
         // as play input.
@@ -560,19 +560,19 @@ public class CarParkGameRule : MonoBehaviour
 
     public void OnMenu()
     {
-        TimeManager.scale = 1;
+        Time.timeScale = 1;
         Loading.LoadScene("Cover", "Loading");
     }
 
     public void OnLevelSelect()
     {
-        TimeManager.scale = 1;
+        Time.timeScale = 1;
         Loading.LoadScene("Garage", "Loading");
     }
 
     public void OnReset()
     {
-        TimeManager.scale = 1;
+        Time.timeScale = 1;
         Loading.LoadScene(Application.loadedLevelName, "Loading");
     }
 
@@ -582,7 +582,7 @@ public class CarParkGameRule : MonoBehaviour
     /// </summary>
     public void OnNextLevel()
     {
-        TimeManager.scale = 1;
+        Time.timeScale = 1;
         if (Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel + 1) == null)
         {
             Loading.LoadScene("Cover", "Loading");
