@@ -178,7 +178,7 @@ public class CarParkGameRule : MonoBehaviour
         // In editor levels the clock starts at 1 and counts up, so it never runs out.
         if (!EditorLevel)
         {
-            GameObject level = Instantiate(Resources.Load("Level/Level" + Main.Sington().GetUserData().nowlevel)) as GameObject;
+            Instantiate(Resources.Load("Level/Level" + Main.Sington().GetUserData().nowlevel));
             time = Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel).Time;
         }
         else

@@ -64,8 +64,7 @@ public class CarParkUICtrl : MonoBehaviour
         for (int i = 0; i < controls.Length; i++)
         {
             controls[i].ChangeCtrl(PlayerPrefs.GetInt("CtrlType", 0));
-            CnControls.DpadAxis a=FindObjectOfType<CnControls.DpadAxis>();
-            a.TryRelease(i);
+            FindObjectOfType<CnControls.DpadAxis>().TryRelease(i);
         }
         
     }

@@ -107,7 +107,7 @@ public class DancePeople : MonoBehaviour {
 
     public Vector3 GetGroundPosition(Vector3 sourcePosition)
     {
-        return SetGroundPosition.GetGroundPosition(sourcePosition, groundDetectOffset, (int)groundLayer.value);
+        return SetGroundPosition.GetGroundPosition(sourcePosition, groundDetectOffset, groundLayer.value);
     }
 
 
