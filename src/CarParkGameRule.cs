@@ -46,7 +46,7 @@ public class CarParkGameRule : MonoBehaviour
 
     public GameObject blackbg;//黑色背景
     public UITween blackanim;//黑背景动画
-    public BusObjects overrideYiliCamera; //巴士摄像头控制器
+    public BusObjects busObjects; //巴士摄像头控制器
     public GameObject scoreanim;//得分动画
     public Button resetPlayButton;//重置按钮
     private bool isResetPosition;
@@ -193,7 +193,7 @@ public class CarParkGameRule : MonoBehaviour
         GameObject uCar = (GameObject)Instantiate(Resources.Load("Bus/" + Main.Sington().GetUserData().nowcar));
         userCar = uCar.GetComponent<RCCCarControllerV2>();
         userCar.gameObject.SetActive(true);
-        overrideYiliCamera = uCar.GetComponent<BusObjects>();
+        busObjects = uCar.GetComponent<BusObjects>();
 
         followCamera.target = uCar.transform;
 
@@ -494,9 +494,9 @@ public class CarParkGameRule : MonoBehaviour
             Debug.Log("FristCamera");
             if (userCar.gameObject.GetComponent<BusObjects>().outsideBusObject != null)
             {
-                overrideYiliCamera.firstcamer.enabled = true;
-                overrideYiliCamera.outsideBusObject.SetActive(false);
-                overrideYiliCamera.insideBusObject.SetActive(true);
+                busObjects.firstcamer.enabled = true;
+                busObjects.outsideBusObject.SetActive(false);
+                busObjects.insideBusObject.SetActive(true);
                 UITween.HideTween("BusInfoShow");
             }
         }
@@ -504,9 +504,9 @@ public class CarParkGameRule : MonoBehaviour
         {
             if (userCar.gameObject.GetComponent<BusObjects>().outsideBusObject != null)
             {
-                overrideYiliCamera.firstcamer.enabled = false;
-                overrideYiliCamera.outsideBusObject.SetActive(true);
-                overrideYiliCamera.insideBusObject.SetActive(false);
+                busObjects.firstcamer.enabled = false;
+                busObjects.outsideBusObject.SetActive(true);
+                busObjects.insideBusObject.SetActive(false);
                 UITween.ShowTween("BusInfoShow");
             }
         }

@@ -134,7 +134,7 @@ public class GameTests
     {
         Play(1);
         Run("call CarParkGameRule CameraNextChange", "wait 0.4");
-        Assert.True(Active("Inside") && !Active("Outside") && !Active("BusInfoShow") && Rule.overrideYiliCamera.firstcamer.enabled);
+        Assert.True(Active("Inside") && !Active("Outside") && !Active("BusInfoShow") && Rule.busObjects.firstcamer.enabled);
         Run("call CarParkGameRule CameraNextChange", "wait 0.5");
         Assert.True(Active("Outside") && Active("BusInfoShow"));
         Run("call CarParkGameRule CameraNextChange", "call RCCCarControllerV2 canControl false", "call CarParkGameRule CameraNextChange");
