@@ -492,7 +492,7 @@ public class CarParkGameRule : MonoBehaviour
         if (order == "FristCamera")
         {
             Debug.Log("FristCamera");
-            if (userCar.gameObject.GetComponent<BusObjects>().outsideBusObject != null)
+            if (busObjects.outsideBusObject != null)
             {
                 busObjects.firstcamer.enabled = true;
                 busObjects.outsideBusObject.SetActive(false);
@@ -502,7 +502,7 @@ public class CarParkGameRule : MonoBehaviour
         }
         else 
         {
-            if (userCar.gameObject.GetComponent<BusObjects>().outsideBusObject != null)
+            if (busObjects.outsideBusObject != null)
             {
                 busObjects.firstcamer.enabled = false;
                 busObjects.outsideBusObject.SetActive(true);
